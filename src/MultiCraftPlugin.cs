@@ -184,7 +184,7 @@ namespace MultiCraft
         /* ------------------- OnDestroy ------------------- */
         public void OnDestroy()
         {
-            harmony.UnpatchSelf();
+            harmony.UnpatchAll(harmony.Id);
         }
         /* ------------------- OnDestroy ------------------- */
 
@@ -1090,7 +1090,7 @@ namespace MultiCraft
                         {
                             string itemName = resRequirements[i].m_resItem.m_itemData.m_shared.m_name;
                             float itemCost = resRequirements[i].GetAmount(quality);
-                            float itemHave = Multicraft.GetAvailableItems(player, itemName);
+                            float itemHave = GetAvailableItems(player, itemName);
                             // Copies this one ingredient supports, rounded down. With 25 held and
                             // a cost of 10 this gives 2.
                             int itemMultiplier = Mathf.FloorToInt(itemHave / itemCost);
@@ -1201,7 +1201,7 @@ namespace MultiCraft
             /// A prefix that returns false skips the game's craft. Pressing craft with an amount of
             /// 0 does nothing apart from showing a message.
             /// </summary>
-            private static bool Prefix(InventoryGui __instance, ref Recipe ___m_craftRecipe, ref KeyValuePair<Recipe, ItemDrop.ItemData> ___m_selectedRecipe, ref bool __runOriginal)
+            private static bool Prefix(InventoryGui __instance, ref Recipe ___m_craftRecipe, ref KeyValuePair<Recipe, ItemDrop.ItemData> ___m_selectedRecipe, bool __runOriginal)
             {
                 if (!PluginEnable.Value) { return true; }
 

@@ -62,6 +62,13 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Unloads the scene: destroys every game object that holds a behaviour.</summary>
+        public static void Clear()
+        {
+            foreach (MonoBehaviour b in behaviours.ToList()) Object.Destroy(b.gameObject);
+            behaviours.Clear();
+        }
+
         public static void Frames(int count, float deltaTime = 0.1f)
         {
             for (int i = 0; i < count; i++) Frame(deltaTime);

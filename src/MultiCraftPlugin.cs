@@ -999,11 +999,11 @@ namespace MultiCraft
             {
                 if (__instance == null) { return; }
 
-                // With the plugin off the button background is hidden, but only if the button was
-                // built.
-                if (!PluginEnable.Value && Multicraft.IsMultiCraftButtonReady())
+                // With the plugin off the button background is hidden if the button was built, and
+                // nothing is built.
+                if (!PluginEnable.Value)
                 {
-                    Multicraft.SetVisible(Multicraft.BACKGROUND.gameObject, false);
+                    if (Multicraft.IsMultiCraftButtonReady()) Multicraft.SetVisible(Multicraft.BACKGROUND.gameObject, false);
                     return;
                 }
 

@@ -15,9 +15,17 @@ namespace MultiCraft.Example
     {
         private static GameObject manager;
 
-        /// <summary>Registers the plug-in's PluginInfo by GUID, then adds it to the loader's game object (which wakes it).</summary>
+        /// <summary>
+        /// Registers the plug-in's PluginInfo by GUID, then adds it to the loader's game object
+        /// (which wakes it). The loader's config folder is one of this machine's temp folder.
+        /// </summary>
         public static T Load<T>() where T : BaseUnityPlugin
         {
+            if (Paths.BepInExConfigPath == null)
+            {
+                Paths.BepInExConfigPath = Path.Combine(Path.GetTempPath(), "multicraft-host", "config", "BepInEx.cfg");
+                Directory.CreateDirectory(Path.GetDirectoryName(Paths.BepInExConfigPath));
+            }
             BepInPlugin metadata = typeof(T).GetCustomAttribute<BepInPlugin>();
             Chainloader.PluginInfos[metadata.GUID] = new PluginInfo { Metadata = metadata };
             if (manager == null) manager = new GameObject("BepInEx_Manager");
@@ -48,8 +56,6 @@ namespace MultiCraft.Example
         /// </summary>
         public static World Create()
         {
-            Paths.BepInExConfigPath = Path.Combine(Path.GetTempPath(), "multicraft-host", "BepInEx.cfg");
-            Directory.CreateDirectory(Path.GetDirectoryName(Paths.BepInExConfigPath));
             var world = new World();
             new GameObject("_GameMain", typeof(MessageHud), typeof(ObjectDB));
             new GameObject("_NetScene").AddComponent<ZNetScene>();

@@ -15,20 +15,18 @@ namespace MultiCraft.Tests
     public abstract class PluginTest : IDisposable
     {
         protected readonly MultiCraftPlugin Plugin;
-        protected readonly World World;
+        protected World World;
 
-        protected PluginTest()
+        /// <summary>Loads the plug-in, then (unless a test loads other plug-ins first) the world.</summary>
+        protected PluginTest(bool createWorld = true)
         {
             // The plug-in's state is static, as in one game session: start each test from a fresh one.
             ResetStatics(typeof(Multicraft));
             ResetStatics(typeof(MultiCraftPlugin));
             ZInput.SetGamepadActive(false);
-            Plugin = LoadBeforeWorld();
-            World = World.Create();
+            Plugin = Loader.Load<MultiCraftPlugin>();
+            if (createWorld) World = World.Create();
         }
-
-        /// <summary>Loads the plug-in; a test may load other plug-ins first by overriding.</summary>
-        protected virtual MultiCraftPlugin LoadBeforeWorld() { return Loader.Load<MultiCraftPlugin>(); }
 
         public void Dispose()
         {

@@ -9,7 +9,10 @@ namespace MultiCraft.Example
     {
         public static void Main()
         {
-            MultiCraftPlugin plugin = Loader.Load<MultiCraftPlugin>();
+            Loader.Load<MultiCraftPlugin>();
+            // Two of the plug-in's settings, as a player would set them in its config file.
+            MultiCraftPlugin.ShowMaxCraftable.Value = true;
+            MultiCraftPlugin.ShowIconRequirement.Value = true;
             World world = World.Create();
             world.AddRecipe("Club", false, ("Wood", 5));
             world.Give("Wood", 20);
@@ -22,7 +25,8 @@ namespace MultiCraft.Example
 
             world.Click("multicraft_plus");
             world.Click("multicraft_plus");
-            Console.WriteLine($"After + twice: amount {world.Label("multicraft_amt_min")}, wood needed {world.Label("res_amount")}");
+            Host.Frame();
+            Console.WriteLine($"After + twice: amount {world.Label("multicraft_amt_min")}, wood needed/held {world.Label("res_amount")}");
 
             world.ClickCraft();
             Host.Frame();
@@ -31,6 +35,7 @@ namespace MultiCraft.Example
             Console.WriteLine($"Batch ended after {frames} frames: amount {world.Label("multicraft_amt_min")}, maximum {world.Label("multicraft_amt_max")}");
             Console.WriteLine($"Note: {world.Label("multicraft_note")?.Replace("\n", " ")}");
             Console.WriteLine($"Inventory after: {world.Inventory()}");
+            Console.WriteLine($"Centre messages: {string.Join(" | ", world.Messages).Replace("\n", " ")}");
 
             Loader.UnloadAll();
         }

@@ -18,7 +18,6 @@ namespace BepInEx.Configuration
     {
         public string Section { get; internal set; }
         public string Key { get; internal set; }
-        public ConfigDescription Description { get; internal set; }
         public object DefaultValue { get; internal set; }
         public abstract object BoxedValue { get; }
     }
@@ -60,7 +59,7 @@ namespace BepInEx.Configuration
         public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, ConfigDescription configDescription = null)
         {
             if (entries.TryGetValue((section, key), out ConfigEntryBase existing)) return (ConfigEntry<T>)existing;
-            var entry = new ConfigEntry<T>(defaultValue) { Section = section, Key = key, Description = configDescription };
+            var entry = new ConfigEntry<T>(defaultValue) { Section = section, Key = key };
             entries[(section, key)] = entry;
             return entry;
         }

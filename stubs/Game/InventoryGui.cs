@@ -184,7 +184,6 @@ public class InventoryGui : MonoBehaviour
         {
             m_craftProgressBar.gameObject.SetActive(true);
             m_craftTimer += Time.deltaTime;
-            m_craftProgressBar.SetValue(m_craftTimer / m_craftDuration);
             if (m_craftTimer >= m_craftDuration)
             {
                 DoCrafting(player);

@@ -104,25 +104,21 @@ public class Container : MonoBehaviour
     }
 }
 
-/// <summary>A ward: inside its radius only its builder and the players it permits have access.</summary>
+/// <summary>A ward: inside its radius only its builder has access.</summary>
 public class PrivateArea : MonoBehaviour
 {
     private static readonly List<PrivateArea> m_allAreas = new List<PrivateArea>();
 
     public float m_radius = 10f;
-    private readonly List<long> m_permitted = new List<long>();
 
     private void Awake() { m_allAreas.Add(this); }
 
     private void OnDestroy() { m_allAreas.Remove(this); }
 
-    public void AddPermitted(long playerID) { m_permitted.Add(playerID); }
-
     private bool HaveLocalAccess()
     {
-        long id = Player.m_localPlayer.GetPlayerID();
         Piece piece = GetComponent<Piece>();
-        return (piece != null && piece.GetCreator() == id) || m_permitted.Contains(id);
+        return piece != null && piece.GetCreator() == Player.m_localPlayer.GetPlayerID();
     }
 
     public static bool CheckAccess(Vector3 point, float radius = 0f, bool flash = true, bool wardCheck = false)
@@ -158,16 +154,11 @@ public class CraftingStation : MonoBehaviour
     }
 }
 
-public class GuiBar : MonoBehaviour
-{
-    public float m_value;
-
-    public void SetValue(float value) { m_value = value; }
-}
+public class GuiBar : MonoBehaviour { }
 
 public enum GamepadInput
 {
-    None, DPadLeft, DPadRight, DPadDown, DPadUp, FaceButtonA, FaceButtonB, FaceButtonX, FaceButtonY,
+    DPadLeft, DPadRight, DPadDown, DPadUp, FaceButtonA, FaceButtonB, FaceButtonX, FaceButtonY,
     StickLButton, StickRButton, BumperL, BumperR, TriggerL, TriggerR, Select, Start
 }
 

@@ -129,7 +129,7 @@ namespace MultiCraft
                 }
                 else
                 {
-                    Multicraft.DeLogger.LogMessage("Vplus+ config updated with emulation sync disabled");
+                    Multicraft.DeLogger.LogMessage("Adent's config updated with emulation sync disabled");
                 }
             }
             else
@@ -719,7 +719,7 @@ namespace MultiCraft
                                 {
                                     list.Add(containerBuffer);
                                     DeveloperMessage("Allowed Container Buffer name", containerBuffer.name);
-                                    DeveloperMessage("Allowed Container Buffer m_name", containerBuffer.name);
+                                    DeveloperMessage("Allowed Container Buffer m_name", containerBuffer.m_name);
                                 }
                             }
                         }
@@ -732,7 +732,7 @@ namespace MultiCraft
                     {
                         list.Add(containerBuffer);
                         DeveloperMessage("Allowed Container Buffer name", containerBuffer.name);
-                        DeveloperMessage("Allowed Container Buffer m_name", containerBuffer.name);
+                        DeveloperMessage("Allowed Container Buffer m_name", containerBuffer.m_name);
                     }
                 }
             }

@@ -69,15 +69,17 @@ namespace MultiCraft.Tests
         }
 
         [Fact]
-        public void OnlyNamedOrBuiltContainersWithInventoryAndNetworkObjectAreRemembered()
+        public void OnlyNamedOrBuiltContainersWithInventoryAndNetworkObjectAreRememberedUntilDestroyed()
         {
-            Chest("$piece_chestwood", Vector3.zero, creator: 0);
+            Container named = Chest("$piece_chestwood", Vector3.zero, creator: 0);
             Chest("$Container", Vector3.zero, creator: 0);
             Chest("$loot_chest", Vector3.zero, creator: 0);
             Chest("$built_chest", Vector3.zero);
             new GameObject("piece_chest(Clone)").AddComponent<Container>();
             var remembered = (List<Container>)typeof(MultiCraftPlugin).GetField("ContainerBufferList", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             Assert.Equal(new[] { "$piece_chestwood", "$Container", "$built_chest" }, remembered.Select(c => c.m_name));
+            Object.Destroy(named.gameObject);
+            Assert.Equal(new[] { "$Container", "$built_chest" }, remembered.Select(c => c.m_name));
         }
     
         [Fact]

@@ -37,8 +37,9 @@ namespace MultiCraft.Tests
         public void ValheimPlusCraftFromChestSettingsAreReadAtWorldLoad()
         {
             Loader.Load<FakeValheimPlus>();
-            File.WriteAllText(VPlusConfig, "[Server]\nenabled = false\n\n[CraftFromChest]\n; Change false to true to enable this section\nenabled = true\n; range = 99\n" +
-                "disableCookingStation = true\ncheckFromWorkbench = true\nignorePrivateAreaCheck = true\nRange = 20\nallowCraftingFromCarts = false\nallowCraftingFromShips = true\n\n[Next]\nrange = 50\n");
+            File.WriteAllText(VPlusConfig, "[Server]\nenabled = false\n\n[CraftFromChest]\n; Change false to true to enable this section\nenabled = true\n" +
+                "disableCookingStation = true\ncheckFromWorkbench = true\nignorePrivateAreaCheck = true\nRange = 20\nallowCraftingFromCarts = false\n" +
+                "; allowCraftingFromCarts = true\nallowCraftingFromShips = true\n\n[Next]\nrange = 50\n");
             World = World.Create();
 
             Assert.Equal(20f, Multicraft.RangeToCount);

@@ -47,7 +47,7 @@ namespace MultiCraft.Tests
             }
         }
 
-        /// <summary>The world with one recipe, the materials given, the window open in the craft tab.</summary>
+        /// <summary>Runs the first frames (the player's Start builds the strip), then opens the window in the craft tab.</summary>
         protected void OpenCraftTab()
         {
             Host.Frames(10);

@@ -61,6 +61,7 @@ namespace MultiCraft
 
         private readonly Harmony harmony = new Harmony("TorroTix.MultiCraft");
         private static float INTERVAL_ERROR = Time.time;
+        private static bool SettingHandlersAdded;
 
         /* ------------------- Awake ------------------- */
         public void Awake()
@@ -101,6 +102,8 @@ namespace MultiCraft
             JYDeltaSmall = Config.Bind("GAMEPAD SHORTCUT", "GamePadDelta_10", "JoyButtonA", "GamePad shortcut amount +/- 10. List at https://valheim-modding.github.io/Jotunn/data/input/input-list.html");
             JYDeltaMedium = Config.Bind("GAMEPAD SHORTCUT", "GamePadDelta_100", "JoyRStick", "GamePad shortcut amount +/- 100. List at https://valheim-modding.github.io/Jotunn/data/input/input-list.html");
 
+            // The settings above are new, so the next world load adds their change handlers.
+            SettingHandlersAdded = false;
             Multicraft.DeLogger = Logger;
             harmony.PatchAll();
         }
@@ -874,6 +877,10 @@ namespace MultiCraft
                 UpdateBufferClient();
                 UpdateCustomSupportStatus();
 
+                // The handlers are added on the first world load only, so a later world load does
+                // not add them again.
+                if (SettingHandlersAdded) { return; }
+                SettingHandlersAdded = true;
 
                 // Changes to the status flags are put back from the detected state, so editing
                 // them has no effect.

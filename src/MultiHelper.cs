@@ -237,12 +237,13 @@ namespace MultiCraft
             if (CURRENTAMOUNT > 0)
             {
                 // Going over the maximum is allowed unless capping is on and the no-cost cheat is
-                // off. With the cap on and maximum 0, a press from 0 to 1 is clamped back to 0.
+                // off. With the cap on and maximum 0 or not yet counted (-1), a press from 0 to 1
+                // is clamped back to 0.
                 if (CURRENTAMOUNT > CURRENTMAXIMUM)
                 {
                     if (!IsNoCraftCost() && CapMaxCraftable)
                     {
-                        CURRENTAMOUNT = CURRENTMAXIMUM;
+                        CURRENTAMOUNT = CURRENTMAXIMUM > 0 ? CURRENTMAXIMUM : 0;
                     }
                     // The craftable message is grey when nothing can be crafted and green
                     // otherwise.

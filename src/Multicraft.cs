@@ -236,8 +236,9 @@ namespace MultiCraft
             else if (CURRENTAMOUNT > CURRENTMAXIMUM)
             {
                 // The cap applies only when the config asks for it and the no-cost cheat is off.
-                // With no crafting cost the amount may climb past the maximum.
-                if (!IsNoCraftCost() && CapMaximumCraftable.Value) { CURRENTAMOUNT = CURRENTMAXIMUM; }
+                // With no crafting cost the amount may climb past the maximum. A maximum not yet
+                // counted (-1) caps the amount at 0.
+                if (!IsNoCraftCost() && CapMaximumCraftable.Value) { CURRENTAMOUNT = CURRENTMAXIMUM > 0 ? CURRENTMAXIMUM : 0; }
                 // The maximum message is shown only when the step overshoots the maximum, not on
                 // every step.
                 if (CURRENTMAXIMUM > 0) { ShowCraftableText(colorONS); }

@@ -109,7 +109,7 @@ namespace MultiCraft
         }
         /* ------------------- Awake ------------------- */
 
-        private static void UpdateConfingEmulation()
+        private static void UpdateConfigEmulation()
         {
             if (Multicraft.IsRunning_Valheimplus)
             {
@@ -309,7 +309,7 @@ namespace MultiCraft
         /* ------------------- READ CRAFT FROM CONTAINER : ValheimPlus ------------------- */
         private static bool ClientSync_VPlus()
         {
-            bool nConfig = false;
+            bool craftFromChestEnabled = false;
             if (Chainloader.PluginInfos.TryGetValue("org.bepinex.plugins.valheim_plus", out PluginInfo pluginInfo))
             {
                 if (!Multicraft.IsRunning_Valheimplus)
@@ -369,16 +369,16 @@ namespace MultiCraft
 
                         if (compareConfig.Contains("enabled="))
                         {
-                            nConfig = compareConfig.Contains("true");
+                            craftFromChestEnabled = compareConfig.Contains("true");
 
-                            if (nConfig)
+                            if (craftFromChestEnabled)
                             {
                                 totalConfigFound++;
                             }
                             else
                             {
-                                // A disabled section stops the read; nConfig stays false, so the
-                                // range becomes -1 below.
+                                // A disabled section stops the read; craftFromChestEnabled stays
+                                // false, so the range becomes -1 below.
                                 break;
                             }
                         }
@@ -387,7 +387,7 @@ namespace MultiCraft
                             checkConfig = compareConfig.Contains("true");
                             // This flag is the reverse of disablecookingstation; it decides
                             // whether the cauldron pulls from containers.
-                            Multicraft.Valheimplus_AllowCouldron = !checkConfig;
+                            Multicraft.Valheimplus_AllowCauldron = !checkConfig;
                             totalConfigFound++;
 
                         }
@@ -411,9 +411,9 @@ namespace MultiCraft
                             // chest flags unchanged but still counts as found.
                             compareConfig = compareConfig.Replace("range=", "");
 
-                            if (int.TryParse(compareConfig, out int nValue))
+                            if (int.TryParse(compareConfig, out int rangeValue))
                             {
-                                Multicraft.RangeToCount = nValue;
+                                Multicraft.RangeToCount = rangeValue;
 
                                 AllowContainers_Wood.Value = true;
                                 AllowContainers_Reinforced.Value = true;
@@ -455,7 +455,7 @@ namespace MultiCraft
                 {
                     Multicraft.DeLogger.LogMessage("Valheim+ unexpected config read breakout.");
                 }
-                else if (!nConfig)
+                else if (!craftFromChestEnabled)
                 {
                     // -1 tells the ZNetScene patch to fall back to AlternateRange.
                     Multicraft.RangeToCount = -1;
@@ -492,13 +492,13 @@ namespace MultiCraft
                 }
                 else
                 {
-                    bool nCheck = false;
+                    bool pluginEnabled = false;
                     if (pluginInfo.Instance.Config.TryGetEntry("General", "Enabled", out ConfigEntry<bool> configEntryVar))
                     {
-                        nCheck = configEntryVar.Value;
+                        pluginEnabled = configEntryVar.Value;
                     }
 
-                    if (nCheck)
+                    if (pluginEnabled)
                     {
                         // The other add-on stores "Ignore" flags, so each one is inverted into an
                         // allow flag here.
@@ -596,22 +596,22 @@ namespace MultiCraft
             {
                 List<Container> getcontainer = new List<Container>();
 
-                CraftingStation currentCaller = localplayer.GetCurrentCraftingStation();
+                CraftingStation currentStation = localplayer.GetCurrentCraftingStation();
                 /* Nearby crafting station */
-                if (currentCaller != null)
+                if (currentStation != null)
                 {
                     // Under Valheim+ the cauldron pulls from containers only when its
                     // cookingstation option allows it.
-                    if (Multicraft.IsRunning_Valheimplus && currentCaller.name == "piece_cauldron(Clone)")
+                    if (Multicraft.IsRunning_Valheimplus && currentStation.name == "piece_cauldron(Clone)")
                     {
-                        if (Multicraft.Valheimplus_AllowCouldron)
+                        if (Multicraft.Valheimplus_AllowCauldron)
                         {
-                            getcontainer = GetNearbyContainers(currentCaller.transform.position, Multicraft.RangeToCount);
+                            getcontainer = GetNearbyContainers(currentStation.transform.position, Multicraft.RangeToCount);
                         }
                     }
                     else
                     {
-                        getcontainer = GetNearbyContainers(currentCaller.transform.position, Multicraft.RangeToCount);
+                        getcontainer = GetNearbyContainers(currentStation.transform.position, Multicraft.RangeToCount);
                     }
                 }
                 /* Store player get item to see compatibility */
@@ -683,7 +683,7 @@ namespace MultiCraft
 
             Piece componentInParent;
             bool checkLoop = true;
-            bool checktest = true;
+            bool isAccessible = true;
 
             foreach (Container containerBuffer in ContainerBufferList)
             {
@@ -704,17 +704,17 @@ namespace MultiCraft
                     // accepted either way.
                     if (componentInParent != null && !list.Contains(containerBuffer))
                     {
-                        checktest = IsCompatible(containerBuffer);
+                        isAccessible = IsCompatible(containerBuffer);
                         if (!Multicraft.AllowContainersBuff_Warded)
                         {
                             // Warded containers are dropped unless AllowContainers_Warded is on;
                             // this path uses the ward check and IsAllowed uses a plain access
                             // check.
-                            checktest = checktest && PrivateArea.CheckAccess(containerBuffer.gameObject.transform.position, 0f, flash: false, wardCheck: true);
+                            isAccessible = isAccessible && PrivateArea.CheckAccess(containerBuffer.gameObject.transform.position, 0f, flash: false, wardCheck: true);
                         }
 
                         /* Add Only Not Existed Container */
-                        if (tDistance <= distance && checkLoop && checktest)
+                        if (tDistance <= distance && checkLoop && isAccessible)
                         {
                             if ((!isVagon || Multicraft.AllowContainersBuff_Wagon) && (!isShip || Multicraft.AllowContainersBuff_Ship))
                             {
@@ -907,47 +907,47 @@ namespace MultiCraft
                 // detected add-on's config, then copies the flags into the buffers.
                 AlternateRange.SettingChanged += delegate
                 {
-                    UpdateConfingEmulation();
+                    UpdateConfigEmulation();
                 };
                 AllowContainers_Ship.SettingChanged += delegate
                 {
-                    UpdateConfingEmulation();
+                    UpdateConfigEmulation();
                 };
                 AllowContainers_Wagon.SettingChanged += delegate
                 {
-                    UpdateConfingEmulation();
+                    UpdateConfigEmulation();
                 };
                 AllowContainers_Wood.SettingChanged += delegate
                 {
-                    UpdateConfingEmulation();
+                    UpdateConfigEmulation();
                 };
                 AllowContainers_Reinforced.SettingChanged += delegate
                 {
-                    UpdateConfingEmulation();
+                    UpdateConfigEmulation();
                 };
                 AllowContainers_BlackMetal.SettingChanged += delegate
                 {
-                    UpdateConfingEmulation();
+                    UpdateConfigEmulation();
                 };
                 AllowContainers_Personal.SettingChanged += delegate
                 {
-                    UpdateConfingEmulation();
+                    UpdateConfigEmulation();
                 };
                 AllowContainers_Yuleklapp.SettingChanged += delegate
                 {
-                    UpdateConfingEmulation();
+                    UpdateConfigEmulation();
                 };
                 AllowContainers_Warded.SettingChanged += delegate
                 {
-                    UpdateConfingEmulation();
+                    UpdateConfigEmulation();
                 };
                 AllowContainers_InUse.SettingChanged += delegate
                 {
-                    UpdateConfingEmulation();
+                    UpdateConfigEmulation();
                 };
                 AllowContainers_ItemDrawer.SettingChanged += delegate
                 {
-                    UpdateConfingEmulation();
+                    UpdateConfigEmulation();
                 };
             }
         }

@@ -102,22 +102,22 @@ namespace MultiCraft
         /// </summary>
         internal static RectTransform CloneCraftButton(InventoryGui invgui, string name, string sometext, float axisZero, float axisOne)
         {
-            var ori = invgui.m_craftButton.transform;
-            Transform val = UnityEngine.Object.Instantiate(ori, ori.transform.parent);
-            val.name = name;
-            RectTransform component = val.transform as RectTransform;
-            component.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, axisZero);
-            component.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, axisOne);
-            RectTransform t = component.transform.Find(CraftButtonTextName) as RectTransform;
-            if (t == null) { DLog("rectransform null", true); return null; }
+            var craftButton = invgui.m_craftButton.transform;
+            Transform clone = UnityEngine.Object.Instantiate(craftButton, craftButton.transform.parent);
+            clone.name = name;
+            RectTransform rect = clone.transform as RectTransform;
+            rect.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, axisZero);
+            rect.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, axisOne);
+            RectTransform textChild = rect.transform.Find(CraftButtonTextName) as RectTransform;
+            if (textChild == null) { DLog("rectransform null", true); return null; }
 
-            t.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, axisZero);
-            t.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, axisOne);
-            TMP_Text textComponent = t.GetComponent<TMP_Text>();
+            textChild.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, axisZero);
+            textChild.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, axisOne);
+            TMP_Text textComponent = textChild.GetComponent<TMP_Text>();
             textComponent.text = sometext;
             // Hidden until ShowMultiCraftUI decides which controls belong to the current state.
-            component.gameObject.SetActive(false);
-            return component;
+            rect.gameObject.SetActive(false);
+            return rect;
         }
 
         public static bool PluginEnable = false;  // mod enable config
@@ -141,9 +141,9 @@ namespace MultiCraft
 
         #region Logger
 
-        public static void InitLogger(BepInEx.Logging.ManualLogSource loG)
+        public static void InitLogger(BepInEx.Logging.ManualLogSource logger)
         {
-            log = loG;
+            log = logger;
         }
         #endregion
 
@@ -367,9 +367,9 @@ namespace MultiCraft
         /// objects instead of duplicating them. Returns false at the first part that cannot be
         /// found or created, and IsMultiCraftButtonReady then keeps the UI logic from running.
         /// </summary>
-        public static bool ConstructButton( InventoryGui inventoriGui)
+        public static bool ConstructButton( InventoryGui inventoryGui)
         {
-            GUI = inventoriGui;
+            GUI = inventoryGui;
 
             //When in Auga
             if (MultiSupport.IsRunning_Auga)
@@ -377,7 +377,7 @@ namespace MultiCraft
                 // In the Auga layout the background hangs under a different ancestor. Its template
                 // is taken from a "WorkbenchContent/Background" object found four levels above the
                 // craft button.
-                var augaContentParent = inventoriGui.m_craftButton.transform.parent.parent as RectTransform;
+                var augaContentParent = inventoryGui.m_craftButton.transform.parent.parent as RectTransform;
 
                 //createbackground
                 BACKGROUND = augaContentParent.transform.Find(NAME_BACKGROUND) as RectTransform;
@@ -385,7 +385,7 @@ namespace MultiCraft
 
                 if (BACKGROUND == null)
                 {
-                    var dummyparent = inventoriGui.m_craftButton.transform.parent.parent.parent.parent as RectTransform;
+                    var dummyparent = inventoryGui.m_craftButton.transform.parent.parent.parent.parent as RectTransform;
                     if (dummyparent == null) { DLog("Auga dummyparent failed stage 1", true); return false; }
 
                     var dummyinv = dummyparent.transform.Find("WorkbenchContent") as RectTransform;
@@ -417,7 +417,7 @@ namespace MultiCraft
             else
             {
                 //Create background
-                var panel = inventoriGui.m_craftButton.transform.parent.parent as RectTransform;
+                var panel = inventoryGui.m_craftButton.transform.parent.parent as RectTransform;
                 if (panel == null) { DLog("panel parent failed at Awake", true); return false; }
 
                 BACKGROUND = panel.transform.Find(NAME_BACKGROUND) as RectTransform;
@@ -450,7 +450,7 @@ namespace MultiCraft
             if (BACKGROUND == null) { DLog("Background was Failed.", true); return false; }
             // ###############################
 
-            var panelbutton = inventoriGui.m_craftButton.transform.parent as RectTransform; //panelButton
+            var panelbutton = inventoryGui.m_craftButton.transform.parent as RectTransform; //panelButton
 
             if (panelbutton == null) { DLog("panel parent failed at Awake", true); return false; }
 
@@ -464,7 +464,7 @@ namespace MultiCraft
                 if (BUTTON_PROGS == null) { DLog("button progress failed at Awake", true); return false; }
             }
 
-            BUTTON_CRAFT = inventoriGui.m_craftButton.transform as RectTransform;
+            BUTTON_CRAFT = inventoryGui.m_craftButton.transform as RectTransform;
             if (BUTTON_CRAFT == null) { DLog("button craft failed at Awake", true); return false; }
 
             //Create Stop button
@@ -473,7 +473,7 @@ namespace MultiCraft
             {
                 // The stop button is wider (100) than plus and minus (width 50) because it carries
                 // a word.
-                BUTTON_STOP = MultiHelper.CloneCraftButton(inventoriGui, NAME_STOP, "STOP", 100, height);
+                BUTTON_STOP = MultiHelper.CloneCraftButton(inventoryGui, NAME_STOP, "STOP", 100, height);
                 if (BUTTON_STOP != null)
                 {
                     BUTTON_STOP.transform.SetParent(BACKGROUND);
@@ -500,7 +500,7 @@ namespace MultiCraft
             BUTTON_PLUS = BACKGROUND.transform.Find(NAME_PLUS) as RectTransform;
             if (BUTTON_PLUS == null)
             {
-                BUTTON_PLUS = MultiHelper.CloneCraftButton(inventoriGui, NAME_PLUS, "+", width, height);
+                BUTTON_PLUS = MultiHelper.CloneCraftButton(inventoryGui, NAME_PLUS, "+", width, height);
                 if (BUTTON_PLUS != null)
                 {
                     BUTTON_PLUS.transform.SetParent(BACKGROUND);
@@ -522,7 +522,7 @@ namespace MultiCraft
 
             if (BUTTON_MINUS == null)
             {
-                BUTTON_MINUS = MultiHelper.CloneCraftButton(inventoriGui, NAME_MINUS, "-", width, height);
+                BUTTON_MINUS = MultiHelper.CloneCraftButton(inventoryGui, NAME_MINUS, "-", width, height);
                 if (BUTTON_MINUS != null)
                 {
                     BUTTON_MINUS.transform.SetParent(BACKGROUND);
@@ -548,7 +548,7 @@ namespace MultiCraft
             // IsMultiCraftButtonReady then reports not ready.
             if (AMOUNT_TEXTMIN == null)
             {
-                var originTMP = inventoriGui.m_craftButton.transform.Find(CraftButtonTextName);
+                var originTMP = inventoryGui.m_craftButton.transform.Find(CraftButtonTextName);
                 if (originTMP != null)
                 {
                     // Created under panelbutton and then re-parented to BACKGROUND, so the local
@@ -579,7 +579,7 @@ namespace MultiCraft
             AMOUNT_TEXTMAX = BACKGROUND.transform.Find(NAME_AMOUNTMAX) as RectTransform;
             if (AMOUNT_TEXTMAX == null)
             {
-                var originTMP = inventoriGui.m_craftButton.transform.Find(CraftButtonTextName);
+                var originTMP = inventoryGui.m_craftButton.transform.Find(CraftButtonTextName);
                 if (originTMP != null)
                 {
                     AMOUNT_TEXTMAX = UnityEngine.Object.Instantiate(originTMP, panelbutton.transform) as RectTransform;
@@ -608,7 +608,7 @@ namespace MultiCraft
             NOTE_JOYPAD = BACKGROUND.transform.Find(NAME_AMOUNTJOY) as RectTransform;
             if (NOTE_JOYPAD == null)
             {
-                var originTMP = inventoriGui.m_craftButton.transform.Find(CraftButtonTextName);
+                var originTMP = inventoryGui.m_craftButton.transform.Find(CraftButtonTextName);
                 if (originTMP != null)
                 {
                     NOTE_JOYPAD = UnityEngine.Object.Instantiate(originTMP, panelbutton.transform) as RectTransform;
@@ -638,7 +638,7 @@ namespace MultiCraft
             NOTE_NOCOST = BACKGROUND.transform.Find(NAME_NOCOST) as RectTransform;
             if (NOTE_NOCOST == null)
             {
-                var originTMP = inventoriGui.m_craftButton.transform.Find(CraftButtonTextName);
+                var originTMP = inventoryGui.m_craftButton.transform.Find(CraftButtonTextName);
                 if (originTMP != null)
                 {
                     NOTE_NOCOST = UnityEngine.Object.Instantiate(originTMP, panelbutton.transform) as RectTransform;
@@ -669,7 +669,7 @@ namespace MultiCraft
             NOTE_NOTE = BACKGROUND.transform.Find(NAME_NOTE) as RectTransform;
             if (NOTE_NOTE == null)
             {
-                var originTMP = inventoriGui.m_craftButton.transform.Find(CraftButtonTextName);
+                var originTMP = inventoryGui.m_craftButton.transform.Find(CraftButtonTextName);
                 if (originTMP != null)
                 {
                     NOTE_NOTE = UnityEngine.Object.Instantiate(originTMP, panelbutton.transform) as RectTransform;

@@ -110,7 +110,7 @@ namespace MultiCraft
         public static bool IsRunning_Aedenthorn = false;
         public static bool IsRunning_Valheimplus = false;
 
-        public static bool Valheimplus_AllowCouldron = false;
+        public static bool Valheimplus_AllowCauldron = false;
         public static bool Valheimplus_CheckWorkbench = false;
 
         public static string CraftButtonPanel = "craft_button_panel";
@@ -212,20 +212,20 @@ namespace MultiCraft
         {
             if (!PluginEnable.Value) return;
 
-            int am = isPlus ? 1 : -1;
+            int step = isPlus ? 1 : -1;
 
             if (ZInput.IsGamepadActive())
             {
-                if (ZInput.GetButton(JYDeltaSmall.Value)) { am *= 10; }
-                else if (ZInput.GetButton(JYDeltaMedium.Value)) { am *= 100; }
+                if (ZInput.GetButton(JYDeltaSmall.Value)) { step *= 10; }
+                else if (ZInput.GetButton(JYDeltaMedium.Value)) { step *= 100; }
             }
             else
             {
-                if (KBDeltaSmall.Value.IsPressed()) { am *= 10; }
-                else if (KBDeltaMedium.Value.IsPressed()) { am *= 100; }
+                if (KBDeltaSmall.Value.IsPressed()) { step *= 10; }
+                else if (KBDeltaMedium.Value.IsPressed()) { step *= 100; }
             }
 
-            CURRENTAMOUNT += am;
+            CURRENTAMOUNT += step;
             // Going to zero or below lands on 1 when anything is craftable and on 0 otherwise. For
             // example, minus from 1 with maximum 5 gives 1, not 0.
             if (CURRENTAMOUNT <= 0)
@@ -309,14 +309,14 @@ namespace MultiCraft
         /// objects. Returns false when a required piece cannot be found or built. In that case the
         /// statics may be partly filled.
         /// </summary>
-        public static bool ConstructButton( InventoryGui inventoriGui )
+        public static bool ConstructButton( InventoryGui inventoryGui )
         {
-            GUI = inventoriGui;
+            GUI = inventoryGui;
 
             if (IsRunning_ProjectAuga)
             {
                 // Auga Background
-                var augaCraftButtonTransform = inventoriGui.m_craftButton.transform;
+                var augaCraftButtonTransform = inventoryGui.m_craftButton.transform;
                 var augaCraftButtonPanel = augaCraftButtonTransform.parent;
                 var augaRightColumn = augaCraftButtonPanel.parent;
 
@@ -325,7 +325,7 @@ namespace MultiCraft
                 // WorkbenchContent. That nesting is what the parent chain below depends on.
                 if (BACKGROUND == null) // Only create if not already created
                 {
-                    var auga_RightPanel = inventoriGui.m_craftButton.transform.parent.parent.parent.parent;
+                    var auga_RightPanel = inventoryGui.m_craftButton.transform.parent.parent.parent.parent;
                     if (auga_RightPanel == null) { DeLogger.LogMessage("Auga dummyparent failed stage 1"); return false; }
                     var auga_WorkbenchContent = auga_RightPanel.Find("WorkbenchContent");
                     if (auga_WorkbenchContent == null) { DeLogger.LogMessage("Auga dummyparent failed stage 2"); return false; }
@@ -349,7 +349,7 @@ namespace MultiCraft
             }
             else // Vanilla Valheim
             {
-                var initialParent = inventoriGui.m_craftButton.transform.parent.parent;
+                var initialParent = inventoryGui.m_craftButton.transform.parent.parent;
                 if (initialParent == null) { DeLog("panel parent failed at Awake"); return false; }
                 BACKGROUND = initialParent.Find(NAME_BACKGROUND)?.GetComponent<RectTransform>();
                 // The vanilla Bkg is cloned so the strip matches the game's panel style.
@@ -379,7 +379,7 @@ namespace MultiCraft
             }
 
             // Process Bar
-            var rightPanelContainer = inventoriGui.m_craftButton.transform.parent;
+            var rightPanelContainer = inventoryGui.m_craftButton.transform.parent;
             if (rightPanelContainer == null) { DeLog("panel parent failed at Awake"); return false; }
             var progressPanel = rightPanelContainer.parent.Find(CraftButtonPanel);
             // A missing progress panel is not treated as an error here. BUTTON_PROGS is then not
@@ -395,7 +395,7 @@ namespace MultiCraft
             }
 
             // Original Craft Button
-            BUTTON_CRAFT = inventoriGui.m_craftButton.GetComponent<RectTransform>();
+            BUTTON_CRAFT = inventoryGui.m_craftButton.GetComponent<RectTransform>();
             if (BUTTON_CRAFT == null) { DeLog("button craft failed at Awake"); return false; }
 
 
@@ -403,7 +403,7 @@ namespace MultiCraft
             BUTTON_STOP = BACKGROUND.Find(NAME_STOP)?.GetComponent<RectTransform>();
             if (BUTTON_STOP == null)
             {
-                BUTTON_STOP = CreateButton(inventoriGui, NAME_STOP, "STOP", width * 2, height);
+                BUTTON_STOP = CreateButton(inventoryGui, NAME_STOP, "STOP", width * 2, height);
                 if (BUTTON_STOP != null)
                 {
                     BUTTON_STOP.SetParent(BACKGROUND);
@@ -427,7 +427,7 @@ namespace MultiCraft
             BUTTON_PLUS = BACKGROUND.Find(NAME_PLUS)?.GetComponent<RectTransform>();
             if (BUTTON_PLUS == null)
             {
-                BUTTON_PLUS = CreateButton(inventoriGui, NAME_PLUS, "+", width, height);
+                BUTTON_PLUS = CreateButton(inventoryGui, NAME_PLUS, "+", width, height);
                 if (BUTTON_PLUS != null)
                 {
                     BUTTON_PLUS.SetParent(BACKGROUND);
@@ -443,7 +443,7 @@ namespace MultiCraft
             BUTTON_MINUS = BACKGROUND.Find(NAME_MINUS)?.GetComponent<RectTransform>();
             if (BUTTON_MINUS == null)
             {
-                BUTTON_MINUS = CreateButton(inventoriGui, NAME_MINUS, "-", width, height);
+                BUTTON_MINUS = CreateButton(inventoryGui, NAME_MINUS, "-", width, height);
                 if (BUTTON_MINUS != null)
                 {
                     BUTTON_MINUS.SetParent(BACKGROUND);
@@ -459,7 +459,7 @@ namespace MultiCraft
             AMOUNT_TEXTMIN = BACKGROUND.Find(NAME_AMOUNTMIN)?.GetComponent<RectTransform>();
             if (AMOUNT_TEXTMIN == null)
             {
-                var srcTextMin = inventoriGui.m_craftButton.transform.Find(CraftButtonTextName);
+                var srcTextMin = inventoryGui.m_craftButton.transform.Find(CraftButtonTextName);
                 // When the text child is missing, this element is skipped without returning false.
                 // The ready check then reports the UI as not ready.
                 if (srcTextMin != null)
@@ -484,7 +484,7 @@ namespace MultiCraft
             AMOUNT_TEXTMAX = BACKGROUND.Find(NAME_AMOUNTMAX)?.GetComponent<RectTransform>();
             if (AMOUNT_TEXTMAX == null)
             {
-                var srcTextMax = inventoriGui.m_craftButton.transform.Find(CraftButtonTextName);
+                var srcTextMax = inventoryGui.m_craftButton.transform.Find(CraftButtonTextName);
                 if (srcTextMax != null)
                 {
                     AMOUNT_TEXTMAX = Object.Instantiate(srcTextMax, rightPanelContainer).GetComponent<RectTransform>();
@@ -507,7 +507,7 @@ namespace MultiCraft
             NOTE_JOYPAD = BACKGROUND.Find(NAME_AMOUNTJOY)?.GetComponent<RectTransform>();
             if (NOTE_JOYPAD == null)
             {
-                var srcJoy = inventoriGui.m_craftButton.transform.Find(CraftButtonTextName);
+                var srcJoy = inventoryGui.m_craftButton.transform.Find(CraftButtonTextName);
                 if (srcJoy != null)
                 {
                     NOTE_JOYPAD = Object.Instantiate(srcJoy, rightPanelContainer).GetComponent<RectTransform>();
@@ -530,7 +530,7 @@ namespace MultiCraft
             NOTE_NOCOST = BACKGROUND.Find(NAME_NOCOST)?.GetComponent<RectTransform>();
             if (NOTE_NOCOST == null)
             {
-                var srcNoCost = inventoriGui.m_craftButton.transform.Find(CraftButtonTextName);
+                var srcNoCost = inventoryGui.m_craftButton.transform.Find(CraftButtonTextName);
                 if (srcNoCost != null)
                 {
                     NOTE_NOCOST = Object.Instantiate(srcNoCost, rightPanelContainer).GetComponent<RectTransform>();
@@ -552,7 +552,7 @@ namespace MultiCraft
             NOTE_NOTE = BACKGROUND.Find(NAME_NOTE)?.GetComponent<RectTransform>();
             if (NOTE_NOTE == null)
             {
-                var srcNote = inventoriGui.m_craftButton.transform.Find(CraftButtonTextName);
+                var srcNote = inventoryGui.m_craftButton.transform.Find(CraftButtonTextName);
                 if (srcNote != null)
                 {
                     NOTE_NOTE = Object.Instantiate(srcNote, rightPanelContainer).GetComponent<RectTransform>();
@@ -689,7 +689,7 @@ namespace MultiCraft
         /// <summary>
         /// Always returns 0.
         /// </summary>
-        public static float DeLog(string text, float intervaL = 0)
+        public static float DeLog(string text, float interval = 0)
         {
             return 0f;
         }

@@ -45,7 +45,7 @@ namespace MultiCraft.Tests
             Assert.Equal(20f, Multicraft.RangeToCount);
             Assert.Equal(new[] { false, true, false, false }, Status());
             Assert.Equal(new[] { true, false, true, true, true, false, false, true, true, false }, Allowed());
-            Assert.False(Multicraft.Valheimplus_AllowCouldron);
+            Assert.False(Multicraft.Valheimplus_AllowCauldron);
             Assert.True(Multicraft.Valheimplus_CheckWorkbench);
 
             MultiCraftPlugin.ValheimPlus.Value = false;

@@ -59,7 +59,7 @@ namespace MultiCraft
         public static ConfigEntry<string> JYDeltaMedium;
 
 
-        private readonly Harmony harmony = new Harmony("TorroTix.MultiCraft");
+        private readonly Harmony harmony = new Harmony(PluginGUID);
         private static float INTERVAL_ERROR = Time.time;
         private static bool SettingHandlersAdded;
 
@@ -290,14 +290,14 @@ namespace MultiCraft
                     if (Multicraft.CURRENTMAXIMUM > 0)
                     {
                         Multicraft.CURRENTAMOUNT = 1;
-                        Multicraft.ShowCraftableText("#00ff00");
+                        Multicraft.ShowCraftableText(Multicraft.colorONS);
                     }
                     else
                     {
                         // Nothing craftable, so the amount is 0; the OnCraftPressed prefix then
                         // refuses to start.
                         Multicraft.CURRENTAMOUNT = 0;
-                        Multicraft.ShowCraftableText("#404040");
+                        Multicraft.ShowCraftableText(Multicraft.colorOFF);
                     }
                     Multicraft.UpdateCraftingAmount();
                     Multicraft.SetCraftingCompleted("");

@@ -558,7 +558,7 @@ namespace MultiCraft
                     {
                         AMOUNT_TEXTMIN.name = NAME_AMOUNTMIN;
                         AMOUNT_TEXTMIN.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, 100);
-                        AMOUNT_TEXTMIN.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, 40);
+                        AMOUNT_TEXTMIN.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, height);
                         AMOUNT_TEXTMIN.transform.SetParent(BACKGROUND);
                         AMOUNT_TEXTMIN.transform.localPosition = new Vector3(-100, 0, 0);
 
@@ -587,7 +587,7 @@ namespace MultiCraft
                     {
                         AMOUNT_TEXTMAX.name = NAME_AMOUNTMAX;
                         AMOUNT_TEXTMAX.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, 100);
-                        AMOUNT_TEXTMAX.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, 40);
+                        AMOUNT_TEXTMAX.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, height);
                         AMOUNT_TEXTMAX.transform.SetParent(BACKGROUND);
                         AMOUNT_TEXTMAX.transform.localPosition = new Vector3(0, 0, 0);
 
@@ -616,7 +616,7 @@ namespace MultiCraft
                     {
                         NOTE_JOYPAD.name = NAME_AMOUNTJOY;
                         NOTE_JOYPAD.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, 100);
-                        NOTE_JOYPAD.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, 40);
+                        NOTE_JOYPAD.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, height);
                         NOTE_JOYPAD.transform.SetParent(BACKGROUND);
                         NOTE_JOYPAD.transform.localPosition = new Vector3(105, 0, 0);
                         
@@ -646,7 +646,7 @@ namespace MultiCraft
                     {
                         NOTE_NOCOST.name = NAME_NOCOST;
                         NOTE_NOCOST.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, 200);
-                        NOTE_NOCOST.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, 40);
+                        NOTE_NOCOST.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, height);
                         NOTE_NOCOST.transform.SetParent(BACKGROUND);
                         NOTE_NOCOST.transform.localPosition = new Vector3(0, -50, 0);
                         

@@ -115,7 +115,7 @@ namespace MultiCraft
             {
                 if (ContainerEmulationSync.Value)
                 {
-                    _ = MultiCraftPlugin.ClientSync_VPlus();
+                    _ = ClientSync_VPlus();
                     Multicraft.DeLogger.LogMessage("Vplus+ config updated with emulation sync enabled");
                 }
                 else
@@ -618,7 +618,7 @@ namespace MultiCraft
                 else
                 {
                     // Without a crafting station, containers are searched around the player.
-                    getcontainer = GetNearbyContainers((localplayer).transform.position, Multicraft.RangeToCount);
+                    getcontainer = GetNearbyContainers(localplayer.transform.position, Multicraft.RangeToCount);
                 }
 
                 if (getcontainer.Count > 0)
@@ -682,7 +682,6 @@ namespace MultiCraft
             List<Container> list = new List<Container>();
 
             Piece componentInParent;
-            bool checkLoop = true;
             bool isAccessible = true;
 
             foreach (Container containerBuffer in ContainerBufferList)
@@ -714,7 +713,7 @@ namespace MultiCraft
                         }
 
                         /* Add Only Not Existed Container */
-                        if (tDistance <= distance && checkLoop && isAccessible)
+                        if (tDistance <= distance && isAccessible)
                         {
                             if ((!isVagon || Multicraft.AllowContainersBuff_Wagon) && (!isShip || Multicraft.AllowContainersBuff_Ship))
                             {
@@ -1077,8 +1076,7 @@ namespace MultiCraft
                         // For one-ingredient recipes only materials the player already knows count
                         // toward the total.
                         List<Piece.Requirement> itemFiltered = new List<Piece.Requirement>();
-                        Piece.Requirement[] array = resRequirements;
-                        foreach (Piece.Requirement requirement in array)
+                        foreach (Piece.Requirement requirement in resRequirements)
                         {
                             if (player.IsKnownMaterial(requirement.m_resItem.m_itemData.m_shared.m_name))
                             {
@@ -1208,7 +1206,7 @@ namespace MultiCraft
             /// A prefix that returns false skips the game's craft. Pressing craft with an amount of
             /// 0 does nothing apart from showing a message.
             /// </summary>
-            private static bool Prefix(InventoryGui __instance, ref Recipe ___m_craftRecipe, ref KeyValuePair<Recipe, ItemDrop.ItemData> ___m_selectedRecipe, bool __runOriginal)
+            private static bool Prefix(InventoryGui __instance, ref Recipe ___m_craftRecipe, ref KeyValuePair<Recipe, ItemDrop.ItemData> ___m_selectedRecipe)
             {
                 if (!PluginEnable.Value) { return true; }
 
@@ -1217,7 +1215,6 @@ namespace MultiCraft
                     if (!(Multicraft.CURRENTAMOUNT > 0))
                     {
                         Multicraft.CenterMsg("Set Current Crafting Amount");
-                        __runOriginal = false;
                         return false;
                     }
                     // Marks the batch as running before the game's craft executes, so the Update
@@ -1226,7 +1223,6 @@ namespace MultiCraft
                     Multicraft.ShowMultiCraftUI(ButtonShowType.BUTTON_TYP_STOP);
                     Multicraft.SetCraftingCompleted("");
                 }
-                __runOriginal = true;
                 return true;
             }
         }

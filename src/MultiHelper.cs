@@ -6,7 +6,6 @@ using BepInEx.Configuration;
 using HarmonyLib;
 using BepInEx.Logging;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 using TMPro;
 
@@ -337,9 +336,7 @@ namespace MultiCraft
         {
             if (GUI.InCraftTab() && ShowMaxCraftable)
             {
-                string newcolor;
-
-                newcolor = coloritem;
+                string newcolor = coloritem;
                 // Something like - when reach maximum smash plus/F button
                 if (!GUI.m_craftButton.IsInteractable() && newcolor!=colorOFF)
                 {
@@ -347,11 +344,11 @@ namespace MultiCraft
                 }
                 
                 if (CapMaxCraftable)
-                    MultiCraft.MultiHelper.CenterMsg("<color=" + newcolor + ">"+ GUI.m_recipeName.text 
+                    CenterMsg("<color=" + newcolor + ">"+ GUI.m_recipeName.text 
                         + "</color>\nMaximum Craftable"
                         + $"\n<color={newcolor}>{CURRENTMAXIMUM}</color>");
                 else
-                    MultiCraft.MultiHelper.CenterMsg("<color=" + newcolor + ">" + GUI.m_recipeName.text
+                    CenterMsg("<color=" + newcolor + ">" + GUI.m_recipeName.text
                         + "</color>\nUncapped Maximum Craftable"
                         + $"\n<color={newcolor}>{CURRENTMAXIMUM}</color>");
 
@@ -399,7 +396,7 @@ namespace MultiCraft
                         var background = UnityEngine.Object.Instantiate(template, template.transform.parent);
                         background.name = NAME_BACKGROUND;
                         background.transform.SetAsFirstSibling();
-                        BACKGROUND = background.transform as RectTransform;
+                        BACKGROUND = background;
 
                         BACKGROUND.transform.SetParent(augaContentParent);
                         BACKGROUND.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, 360);
@@ -434,7 +431,7 @@ namespace MultiCraft
                         background.name = NAME_BACKGROUND;
                         background.transform.SetAsFirstSibling();
 
-                        BACKGROUND = background.transform as RectTransform;
+                        BACKGROUND = background;
                         BACKGROUND.transform.SetParent(panel);
                         BACKGROUND.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, 360);
                         BACKGROUND.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, 60);
@@ -479,7 +476,7 @@ namespace MultiCraft
                     BUTTON_STOP.transform.SetParent(BACKGROUND);
                     BUTTON_STOP.transform.localPosition = new Vector3(110, 0, 0);
                     var stopButton = BUTTON_STOP.gameObject.GetComponent<UnityEngine.UI.Button>();
-                    stopButton.onClick.AddListener(new UnityAction(MultiCraft.MultiHelper.OnStopButtonPressed));
+                    stopButton.onClick.AddListener(OnStopButtonPressed);
 
                     var textstop = BUTTON_STOP.GetComponent<TMP_Text>();
 
@@ -506,7 +503,7 @@ namespace MultiCraft
                     BUTTON_PLUS.transform.SetParent(BACKGROUND);
                     BUTTON_PLUS.transform.localPosition = new Vector3(135, 0, 0);
                     var plusButton = BUTTON_PLUS.gameObject.GetComponent<UnityEngine.UI.Button>();
-                    plusButton.onClick.AddListener(new UnityAction(MultiCraft.MultiHelper.OnPlusButtonPressed));
+                    plusButton.onClick.AddListener(OnPlusButtonPressed);
 
                     ButtonDebug("Button Plus Created.");
                 }
@@ -529,7 +526,7 @@ namespace MultiCraft
                     BUTTON_MINUS.transform.localPosition = new Vector3(85, 0, 0);
 
                     var minButton = BUTTON_MINUS.gameObject.GetComponent<UnityEngine.UI.Button>();
-                    minButton.onClick.AddListener(new UnityAction(MultiCraft.MultiHelper.OnMinusButtonPressed));
+                    minButton.onClick.AddListener(OnMinusButtonPressed);
 
                     ButtonDebug("Button Minus Created.");
                 }
@@ -880,7 +877,7 @@ namespace MultiCraft
         public static void CenterMsg(string text)
         {
             // Does nothing when there is no local player.
-            Player.m_localPlayer?.Message(MessageHud.MessageType.Center, Localization.instance.Localize(text), 0, (Sprite)null);
+            Player.m_localPlayer?.Message(MessageHud.MessageType.Center, Localization.instance.Localize(text), 0, null);
         }
 
         private static bool IsNoCraftCost()
@@ -957,7 +954,7 @@ namespace MultiCraft
                     item.m_durability = item.GetMaxDurability();
                     if (currentCraftingStation)
                     {
-                        currentCraftingStation.m_repairItemDoneEffects.Create(currentCraftingStation.transform.position, Quaternion.identity, (Transform)null, 1f, -1);
+                        currentCraftingStation.m_repairItemDoneEffects.Create(currentCraftingStation.transform.position, Quaternion.identity, null, 1f, -1);
                     }
                     Player.m_localPlayer.Message(MessageHud.MessageType.TopLeft, Localization.instance.Localize("$msg_repaired", new string[]
                     {

@@ -337,7 +337,7 @@ namespace MultiCraft
                         // Moved to the first sibling before reparenting so the clone carries the
                         // same hierarchy position as the source background.
                         bkg.transform.SetAsFirstSibling();
-                        BACKGROUND = bkg.transform as RectTransform;
+                        BACKGROUND = bkg;
                         BACKGROUND.SetParent(augaRightColumn);
                         BACKGROUND.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, 360);
                         BACKGROUND.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, 60);
@@ -361,7 +361,7 @@ namespace MultiCraft
                         var bkg = Object.Instantiate(originalBkg, originalBkg.transform.parent);
                         bkg.name = NAME_BACKGROUND;
                         bkg.transform.SetAsFirstSibling();
-                        BACKGROUND = bkg.transform as RectTransform;
+                        BACKGROUND = bkg;
                         BACKGROUND.SetParent(initialParent);
                         BACKGROUND.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, 360);
                         BACKGROUND.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, 60);

@@ -69,12 +69,12 @@ namespace MultiCraft
         public static TMP_Text NOTE_TMPNoCost;
         public static TMP_Text NOTE_TMPNote;
 
-        public static bool GamepadStats;
-        public static bool InProgress;
         /// <summary>
         /// GamepadStats holds the last seen gamepad state. UpdateGamepad compares against it to
         /// detect a switch.
         /// </summary>
+        public static bool GamepadStats;
+        public static bool InProgress;
         public static bool UIShown;
         public static bool DeductAmount;
 
